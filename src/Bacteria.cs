@@ -110,10 +110,6 @@ public class Bacteria : MonoBehaviour, IBacteria
     {
         TouchController.OnObjectSelected += TouchController_OnObjectSelected;
         TouchController.OnEmptyFieldClicked += TouchController_OnEmptyFieldClicked;
-
-        // OnObjectSelected is added twice here and removed twice in OnDisable, so the handler runs
-        // twice per selection while enabled.
-        TouchController.OnObjectSelected += TouchController_OnObjectSelected;
         TouchController.OnTargetingStarted += TouchController_OnTargetingStarted;
         TouchController.OnTargetingEnded += TouchController_OnTargetingEnded;
         TouchController.OnTargeting += TouchController_OnTargeting;
@@ -123,8 +119,6 @@ public class Bacteria : MonoBehaviour, IBacteria
     {
         TouchController.OnObjectSelected -= TouchController_OnObjectSelected;
         TouchController.OnEmptyFieldClicked -= TouchController_OnEmptyFieldClicked;
-
-        TouchController.OnObjectSelected -= TouchController_OnObjectSelected;
         TouchController.OnTargetingStarted -= TouchController_OnTargetingStarted;
         TouchController.OnTargetingEnded -= TouchController_OnTargetingEnded;
         TouchController.OnTargeting -= TouchController_OnTargeting;

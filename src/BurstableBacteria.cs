@@ -76,6 +76,7 @@ public class BurstableBacteria : Bacteria
 
             virus.SetParent(this);
             virus.SetTarget(bundle.m_target.GetAttackingCenter());
+            virus.Team = GetTeam();
 
             virusCount--;
             // Units leave at random gaps of 0.05 to 0.5 seconds.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class DeviceSettings : MonoBehaviour {
 
-	public static readonly string KEY_PURCHASES_RESTORED;
+	public static readonly string KEY_PURCHASES_RESTORED = "PURCHASES_RESTORED";
 
 	public static bool PurchasesRestoredOnDevice() {
 

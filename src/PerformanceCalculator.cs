@@ -12,7 +12,7 @@ public class PerformanceCalculator : MonoBehaviour
 		GameControl.OnGameWon += GameWon;
 	}
 
-	void OnDisabled()
+	void OnDisable()
 	{
 		GameControl.OnGameWon -= GameWon;
 	}

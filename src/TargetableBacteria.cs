@@ -61,9 +61,9 @@ public class TargetableBacteria : Bacteria
         IBacteria instigatorBacteria = instigator.GetComponent(typeof(IBacteria)) as IBacteria;
         IBacteria targetBacteria = target.GetComponent(typeof(IBacteria)) as IBacteria;
 
-        // Only player cells act on a drag; the instigator attacks, which may be a cell other than
-        // this one.
-        if (instigatorBacteria != null && targetBacteria != null && instigatorBacteria.GetTeam() != null && instigatorBacteria.GetTeam().IsPlayerTeam)
+        // Only player cells act on a drag, and only the cell that started it attacks, once.
+        if (instigatorBacteria != null && targetBacteria != null && instigatorBacteria.GetTeam() != null && instigatorBacteria.GetTeam().IsPlayerTeam
+        && instigator.GetInstanceID() == gameObject.GetInstanceID())
         {
             instigatorBacteria.Attack(targetBacteria);
         }

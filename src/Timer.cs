@@ -39,8 +39,8 @@ public class Timer : MonoBehaviour {
 	
 	private void OnGameStateChanged(GameState newState) {
 
-		// The clock goes back to zero each time the game enters PLAYING.
-		if (newState == GameState.PLAYING)
+		// The clock goes back to zero each time the game enters Running.
+		if (newState == GameState.Running)
 			Restart ();
 	}
 
