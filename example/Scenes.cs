@@ -101,19 +101,20 @@ public static class Scenes
 		SetField(screen, "m_paramContent", "menu");
 		tracker.m_params = new ActionTracker.ActionEventParams[] { screen };
 
+		// The unlock buttons' start state comes first; the payment system then shows what is owned.
 		GameObject shop = Obj("PaymentSystem");
+		UnlockButton unlock = shop.AddComponent<UnlockButton>();
 		PaymentSystem payment = shop.AddComponent<PaymentSystem>();
 		Button buy = MakeButton("Buy", null, payment.PurchaseFullVersion);
 		Button play = MakeButton("FullVersionPlay", null, () => firstLevel.MakeGivenLevelsAvailable(2));
+		unlock.m_playButton = play;
+		unlock.m_unlocNextLevelsButton = buy;
 		MakeButton("Restore", null, payment.RestorePurchases);
 		payment.m_objectsToDisableOnPurchase = new GameObject[] { buy.gameObject };
 		payment.m_objectsToEnableOnPurchase = new GameObject[] { play.gameObject };
 		PurchaseValidator validator = shop.AddComponent<PurchaseValidator>();
 		validator.m_playButton = play.gameObject;
 		validator.m_purchaseButton = buy.gameObject;
-		UnlockButton unlock = shop.AddComponent<UnlockButton>();
-		unlock.m_playButton = play;
-		unlock.m_unlocNextLevelsButton = buy;
 
 		GameObject music = Obj("Music");
 		music.AddComponent<AudioSource>().Play();
