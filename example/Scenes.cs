@@ -205,6 +205,7 @@ public static class Scenes
 		};
 		cell.m_indicatorSpriteRenderer = cell.m_spriteLayers.m_indicatorSprites[0];
 		cell.m_lineIndicator = go.AddComponent<LineIndicator>();
+		go.GetComponent<LineRenderer>().enabled = false;
 		cell.m_hitSound = Asset<AudioClip>("Hit");
 		cell.m_switchSound = Asset<AudioClip>("Switch");
 		cell.m_switchEffect = Effect("SwitchEffect", go.transform);
@@ -262,6 +263,7 @@ public static class Scenes
 		obstacle.layer = CellLayer;
 		obstacle.AddComponent<BoxCollider2D>();
 		InteractibleObstacle interactible = obstacle.AddComponent<InteractibleObstacle>();
+		obstacle.GetComponent<Movement>().m_movementSpeed = 1;
 		interactible.m_threshold = 5;
 		interactible.m_offset = 2;
 		interactible.m_Direction = InteractibleObstacle.Direction.Up;

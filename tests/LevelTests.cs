@@ -219,4 +219,180 @@ public class LevelTests : GameTest
 				sounds++;
 		Assert.True(sounds > 0);
 	}
+
+	[Fact]
+	public void OwnUnitsHealAndForeignUnitsDrainACellAndCaptureItAtZero()
+	{
+		Level(1, false, false);
+		Bacteria player = Cell("Player1"), computer = Cell("Computer1");
+		player.m_currentViruses = 99;
+		Hit(player, Cell("Player2"), 5);
+		Assert.Equal(100, player.m_currentViruses);
+		computer.m_currentViruses = 10;
+		computer.Attack(player);
+		Hit(computer, player, 4);
+		Assert.Equal(6 - 1, computer.m_currentViruses, 1);
+		Assert.False(computer.GetTeam().IsPlayerTeam);
+		Hit(computer, player, 6);
+		Assert.True(computer.GetTeam().IsPlayerTeam);
+		Assert.Equal(Find<Team>("Player").m_fillTeamColor, computer.m_spriteLayers.m_fillSprites[0].color);
+		Assert.True(computer.m_switchEffect.isPlaying);
+		// The capture ends the attack that was under way: only regeneration changes the count now.
+		float after = computer.m_currentViruses;
+		Wait(1);
+		Assert.Equal(after + 0.5f, computer.m_currentViruses, 1);
+	}
+
+	[Fact]
+	public void AttackSendsHalfOfTheUnpromisedUnitsAndLeavesTwoAtHome()
+	{
+		Level(1, false, false);
+		Bacteria player = Cell("Player1");
+		player.m_regenerationRate = 0.01f;
+		player.m_currentViruses = 20;
+		player.Attack(Cell("Parasite"));
+		player.Attack(Cell("Computer1"));
+		Wait(3);
+		// 10 go to the first target, then (19 - 9) / 2 = 5 to the second.
+		Assert.Equal(20 - 15, player.m_currentViruses, 0);
+		player.m_currentViruses = 4;
+		player.Attack(Cell("Parasite"));
+		player.m_currentViruses = 2.5f;
+		Wait(1);
+		Assert.Equal(2.5f - 1, player.m_currentViruses, 0);
+	}
+
+	[Fact]
+	public void ParasiteIsCapturedLikeAnyCellAndAttacksNothing()
+	{
+		Level();
+		Bacteria parasite = Cell("Parasite");
+		for (int i = 0; i < 3 && !parasite.GetTeam().IsPlayerTeam; i++)
+		{
+			Drag(Cell("Player1"), parasite);
+			Wait(8);
+		}
+		Assert.True(parasite.GetTeam().IsPlayerTeam);
+		float before = parasite.m_currentViruses;
+		Drag(parasite, Cell("Computer1"));
+		Assert.False(parasite.GetComponent<LineRenderer>().enabled);
+		Assert.True(parasite.m_currentViruses >= before);
+	}
+
+	[Fact]
+	public void ObstacleCountsHitsAndSlidesOnceThresholdIsReached()
+	{
+		Level(1, false, false);
+		InteractibleObstacle obstacle = Find<InteractibleObstacle>("Obstacle");
+		Find<Transform>("Barrier").gameObject.SetActive(false);
+		obstacle.TakeDamage(50, null);
+		EngineHost.Frame();
+		Assert.Equal("4", obstacle.m_textMesh.text);
+		Drag(Cell("Player1"), obstacle);
+		Wait(10);
+		Assert.Equal("0", obstacle.m_textMesh.text);
+		Assert.Equal(-5, obstacle.transform.position.y, 0);
+		Assert.Equal(-4, obstacle.transform.position.x, 1);
+	}
+
+	[Fact]
+	public void BarrierLoopsThroughItsPositionsAndKillsUnitsThatTouchIt()
+	{
+		Level(1, false, false);
+		Transform barrier = Find<Transform>("Barrier");
+		bool reachedEnd = false, cameBack = false;
+		for (int i = 0; i < 100; i++)
+		{
+			Wait(0.2f);
+			reachedEnd |= barrier.position.x > -2.5f;
+			cameBack |= reachedEnd && barrier.position.x < -4.5f;
+		}
+		Assert.True(reachedEnd && cameBack);
+		GW_ObjectPool pool = GW_ObjectPool.GetPool("virus");
+		Virus unit = pool.GetInstance(barrier.position).GetComponent<Virus>();
+		unit.SetParent(Cell("Player2"));
+		unit.SetTarget(Cell("Neutral1").transform);
+		EngineHost.Frame();
+		Assert.False(unit.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void WallKeepsCellsOut()
+	{
+		Level(1, false, false);
+		Bacteria player = Cell("Player1");
+		Run("tap -6 0");
+		Run("tap 2 -4.5");
+		Wait(10);
+		Vector3 p = player.transform.position;
+		Assert.True(System.Math.Abs(p.x - 2) > 1.05f || System.Math.Abs(p.y + 4.5f) > 1.55f);
+		Assert.True(Vector3.Distance(p, new Vector3(2, -4.5f, 0)) < 2);
+	}
+
+	[Fact]
+	public void HudShowsTheLevelTimePausesRestartsAndGoesHome()
+	{
+		Level();
+		Wait(1);
+		Assert.StartsWith("00:01.0", TextOf("TimerText"));
+		Assert.Equal("Level 01", Find<PauseMenuManger>("HUD").m_levelNameTexts[2].text);
+		Run("click Pause");
+		string paused = TextOf("TimerText");
+		Wait(1);
+		Assert.Equal(0, Time.timeScale);
+		Assert.Equal(paused, TextOf("TimerText"));
+		Run("click Pause");
+		Assert.Equal(1, Time.timeScale);
+		Bacteria before = Cell("Player1");
+		Run("click Restart");
+		Assert.False(before);
+		Assert.Equal("Level01", EngineHost.SceneName);
+		Run("click Home");
+		Assert.Equal("Menu", EngineHost.SceneName);
+	}
+
+	[Fact]
+	public void WinShowsTheTimesSavesTheBestTimeAndUnlocksTheNextLevel()
+	{
+		Level();
+		Wait(2);
+		Win();
+		Assert.Equal(GameState.PlayerWon, GameControl.GameState);
+		Assert.Null(Find<Transform>("WonPanel"));
+		Wait(2);
+		float time = SaveSystem.GetCurrentSave().GetSavedLevelInfo(1).levelTime;
+		Assert.Equal(Timer.ConvertFloatTimeToHumanTime(time), TextOf("TimeText"));
+		Assert.Equal(TextOf("TimeText"), TextOf("BestTimeText"));
+		Assert.InRange(time, 2.9f, 3.2f);
+		Assert.True(SaveSystem.GetCurrentSave().GetSavedLevelInfo(2).levelUnlocked);
+		Assert.True(File.Exists(Path.Combine(m_folder, "com_triple_bacteris_local_data.bsf")));
+		Run("click Next");
+		Assert.Equal("Level02", EngineHost.SceneName);
+	}
+
+	[Fact]
+	public void WonLevelReportsItsAchievementWhenSignedIn()
+	{
+		System.Environment.SetEnvironmentVariable("GPG_PLAYER", "ann");
+		Level(1, true);
+		Win();
+		Assert.Contains("level_01_won", File.ReadAllText(Path.Combine(m_folder, "files", "gpg", "ann", "achievements.txt")));
+		Run("click Home");
+		Run("click Achievements");
+		Assert.Contains("level_01_won", Log.Substring(Log.LastIndexOf("Achievements unlocked")));
+		Assert.True(Find<Animator>("Achievements").GetBool("Pressed"));
+	}
+
+	[Fact]
+	public void EffectsPulseSortAndColour()
+	{
+		Level(1, false, false);
+		LensFlare flare = Find<LensFlare>("Flare");
+		Wait(0.5f);
+		float first = flare.brightness;
+		Wait(0.3f);
+		Assert.NotEqual(first, flare.brightness);
+		Assert.InRange(flare.brightness, 0.2f, 1);
+		Assert.Equal("Effects", Find<Renderer>("Sparkles").sortingLayerName);
+	}
 }
