@@ -344,9 +344,13 @@ public class LevelTests : GameTest
 		Run("click Pause");
 		Assert.Equal(1, Time.timeScale);
 		Bacteria before = Cell("Player1");
+		int handlers = GameControl.OnGameWon.GetInvocationList().Length;
 		Run("click Restart");
+		EngineHost.Frame();
 		Assert.False(before);
 		Assert.Equal("Level01", EngineHost.SceneName);
+		// The old scene's win handlers left with it.
+		Assert.Equal(handlers, GameControl.OnGameWon.GetInvocationList().Length);
 		Run("click Home");
 		Assert.Equal("Menu", EngineHost.SceneName);
 	}
