@@ -206,7 +206,7 @@ namespace UnityEngine
 		/// </summary>
 		public static int Range(int min, int max)
 		{
-			return max <= min ? min : s_random.Next(min, max);
+			return s_random.Next(min, max);
 		}
 	}
 }

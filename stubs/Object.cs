@@ -120,8 +120,11 @@ namespace UnityEngine
 
 		private static object Remap(object value, Dictionary<Object, Object> map)
 		{
-			if (value == null || value is string || value is Delegate && value.GetType() != typeof(string))
-				return value is Delegate ? null : value;
+			// Events are not serialized: the copy starts with none.
+			if (value is Delegate)
+				return null;
+			if (value == null || value is string)
+				return value;
 			if (value is Object o)
 				return map.TryGetValue(o, out Object mapped) ? mapped : o;
 			if (value is Array array)
@@ -153,6 +156,9 @@ namespace UnityEngine
 	/// </summary>
 	internal static class Serialization
 	{
+		/// <summary>
+		/// The game's own [Serializable] classes and structs (they live in the global namespace).
+		/// </summary>
 		internal static bool IsSerializable(Type type)
 		{
 			return type.IsDefined(typeof(SerializableAttribute), false) && !type.IsPrimitive && !type.IsEnum

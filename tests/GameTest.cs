@@ -28,6 +28,8 @@ public abstract class GameTest : IDisposable
 	{
 		Console.SetOut(m_console);
 		Environment.SetEnvironmentVariable("GPG_PLAYER", null);
+		if (Directory.Exists(m_folder))
+			Directory.Delete(m_folder, true);
 	}
 
 	protected string Log { get { return m_log.ToString(); } }

@@ -90,7 +90,6 @@ public class MenuTests : GameTest
 	[Fact]
 	public void LocalSaveFileIsWrittenAndReadBack()
 	{
-		Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
 		LocalSaveSystem first = new LocalSaveSystem();
 		first.LoadSavedGame(null, null, null);
 		first.CurrentSave.LevelCompleted(1, 12);
