@@ -4,6 +4,7 @@
 using System;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -177,9 +178,8 @@ namespace UnityEngine
 				if (distance != null)
 					hits.Add(new RaycastHit2D { collider = c, distance = distance.Value });
 			}
-			RaycastHit2D[] sorted = hits.ToArray();
-			Array.Sort(sorted, (x, y) => x.distance != y.distance ? x.distance.CompareTo(y.distance) : hits.IndexOf(x).CompareTo(hits.IndexOf(y)));
-			return sorted;
+			// A stable sort: equal distances keep creation order.
+			return hits.OrderBy(hit => hit.distance).ToArray();
 		}
 
 		/// <summary>
