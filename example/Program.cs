@@ -101,7 +101,7 @@ public static class Program
 	}
 
 	/// <summary>
-	/// What a player sees: the scene and game state, the cells, texts, buttons and shown panels.
+	/// What a player sees: the scene and game state, the cells, the units in flight, texts, buttons and shown panels.
 	/// </summary>
 	public static void Show()
 	{
@@ -109,6 +109,14 @@ public static class Program
 		foreach (Bacteria cell in UnityEngine.Object.FindObjectsOfType<Bacteria>())
 			Console.WriteLine("  cell " + cell.name + " " + cell.GetType().Name + ", team " + (cell.GetTeam() ? cell.GetTeam().m_teamName : "none")
 				+ ", " + (int)cell.m_currentViruses + " units at " + cell.transform.position + (cell.IsSelected() ? ", selected" : ""));
+		GW_ObjectPool virusPool = GW_ObjectPool.GetPool("virus"), antivirusPool = GW_ObjectPool.GetPool("antivirus");
+		if (virusPool != null && antivirusPool != null)
+		{
+			string units = "  units:";
+			foreach (Team team in UnityEngine.Object.FindObjectsOfType<Team>())
+				units += " " + team.m_teamName + " " + virusPool.ActiveInstances.FindAll(t => t.GetComponent<Virus>().Team == team).Count + ",";
+			Console.WriteLine(units + " antivirus " + antivirusPool.ActiveInstances.Count);
+		}
 		foreach (InteractibleObstacle obstacle in UnityEngine.Object.FindObjectsOfType<InteractibleObstacle>())
 			Console.WriteLine("  obstacle " + obstacle.name + " at " + obstacle.transform.position + ", hits left " + obstacle.m_textMesh.text);
 		foreach (GameObject go in EngineHost.Objects)

@@ -247,17 +247,22 @@ public static class Scenes
 		gameControl.m_touchPositionIndicator = Obj("TouchIndicator", null, 0, 0, false).AddComponent<Animator>();
 		Obj("TouchController").AddComponent<TouchController>().m_layerMask = 1 << CellLayer;
 
-		Cell<TargetableBacteria>("Player1", player, -6, 0, 40, true);
-		Cell<BurstableBacteria>("Player2", player, -3, -3, 40, false);
+		// Level02 is one the computer can win: the player's cells regenerate slowly and Computer1 fast. The Parasite, which
+		// never attacks, is the AI's strongest cell, and so holds its attacks back, until Computer1 outgrows it.
+		bool computerCanWin = level == 2;
+		float playerRate = computerCanWin ? 0.2f : 1;
+		Cell<TargetableBacteria>("Player1", player, -6, 0, computerCanWin ? 50 : 40, true).m_regenerationRate = playerRate;
+		Cell<BurstableBacteria>("Player2", player, -3, -3, 40, false).m_regenerationRate = playerRate;
 		BacteriaDefensive defensive = Cell<BacteriaDefensive>("Defender", player, -4, 2, 20, false);
+		defensive.m_regenerationRate = playerRate;
 		defensive.m_virusPoolName = "antivirus";
 		GameObject detector = Obj("DetectorZone", defensive.transform, -4, 2);
 		detector.AddComponent<CircleCollider2D>().isTrigger = true;
 		detector.GetComponent<CircleCollider2D>().radius = 2;
 		detector.AddComponent<DetectorZone>();
 		Cell<TargetableBacteria>("Neutral1", null, -1.5f, -3.5f, 5, false);
-		Cell<TargetableBacteria>("Computer1", computer, 6, 0, 8, true).m_regenerationRate = 0.5f;
-		Cell<BacteriaParasite>("Parasite", computer, 5, 4, 3, false).m_regenerationRate = 0.5f;
+		Cell<TargetableBacteria>("Computer1", computer, 6, 0, 8, true).m_regenerationRate = computerCanWin ? 2.5f : 0.5f;
+		Cell<BacteriaParasite>("Parasite", computer, 5, 4, computerCanWin ? 16 : 3, false).m_regenerationRate = computerCanWin ? 0.01f : 0.5f;
 
 		GameObject obstacle = Obj("Obstacle", null, -4, -7);
 		obstacle.layer = CellLayer;
@@ -305,7 +310,8 @@ public static class Scenes
 		hud.AddComponent<PauseMenuManger>().m_levelNameTexts = new Text[] { Label("WonTitle", wonPanel.transform), Label("FailedTitle", failedPanel.transform), Label("PauseTitle", pausePanel.transform) };
 		GuiControler gui = hud.AddComponent<GuiControler>();
 		gui.m_pauseUIPanel = pausePanel;
-		MakeButton("Pause", hud.transform, gui.Pause);
+		MakeButton("Pause", hud.transform, () => { gui.Pause(); pausePanel.SetActive(true); });
+		MakeButton("Resume", pausePanel.transform, () => { gui.Pause(); pausePanel.SetActive(false); });
 		MakeButton("Restart", hud.transform, gui.Restart);
 		MakeButton("Home", hud.transform, gui.Home);
 		MakeButton("Next", wonPanel.transform, gui.NextLevel);
