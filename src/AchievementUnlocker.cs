@@ -6,7 +6,7 @@ public class AchievementUnlocker : MonoBehaviour {
 
 	public string m_achievementID;
 
-	private void Start () {
+	private void OnEnable () {
 	
 		GameControl.OnGameWon += UnlockAchievement;
 	}

@@ -25,7 +25,7 @@ public class ActionTracker : MonoBehaviour
 	Button m_button;
 
 	// Use this for initialization
-	void Start () 
+	void OnEnable () 
 	{
 		if( m_button == null )
 		{
@@ -34,8 +34,6 @@ public class ActionTracker : MonoBehaviour
 		
 		if( m_button != null )
 		{
-			// Listener added in Start but removed in OnDisable, so a re-enabled button stays
-			// untracked.
 			m_button.onClick.AddListener( OnButtonPressed );
 		}
 	}

@@ -16,12 +16,6 @@ public class AndroidSaveSystem : ISaveConnector {
 
 	private string m_saveName = "com_triple_bacteris_cloud_data";
 
-	/// <summary>
-	/// True while the cancelled callback runs. SaveSystem loads again from it while no save is loaded,
-	/// so a load that keeps failing would otherwise never end.
-	/// </summary>
-	private bool m_inCancelCallback = false;
-
 	#region ISaveConnector implementation
 	public void LoadSavedGame (ILocalUser user, Action<SaveDataBundle> onSaveLoadedCallback, Action onSaveLoadCancelledCallback)
 	{
@@ -70,10 +64,6 @@ public class AndroidSaveSystem : ISaveConnector {
 
 	private void CancelLoad(Action onSaveLoadCancelledCallback){
 		Debug.LogWarning ("Unable to load saved game " + m_saveName);
-		if (!m_inCancelCallback) {
-			m_inCancelCallback = true;
-			onSaveLoadCancelledCallback ();
-			m_inCancelCallback = false;
-		}
+		onSaveLoadCancelledCallback ();
 	}
 }

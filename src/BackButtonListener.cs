@@ -51,6 +51,6 @@ public class BackButtonListener : MonoBehaviour
 		// With DisableOnInvoke, one click clears the registration, so Escape stops firing that
 		// button.
 		if (Listener != null && Listener.DisableOnInvoke)
-			Listener.CurrentBackButton = null;
+			SetCurrentBackButton(null);
 	}
 }

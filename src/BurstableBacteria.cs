@@ -33,9 +33,9 @@ public class BurstableBacteria : Bacteria
 
     private void Burst()
     {
-        // The cast has a radius of m_attackRadius and no distance, so it finds every collider
+        // The cast has a radius of m_attackRadius and a distance of 0, so it finds every collider
         // overlapping that circle, including this cell's own.
-        RaycastHit2D[] hits = Physics2D.CircleCastAll(transform.position, m_attackRadius, Vector2.right);
+        RaycastHit2D[] hits = Physics2D.CircleCastAll(transform.position, m_attackRadius, Vector2.right, 0);
 
         int inRange = hits.Length;
 

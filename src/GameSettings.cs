@@ -9,9 +9,8 @@ public class GameSettings : MonoBehaviour {
 
 	public static void SetUseSounds(bool useSounds) {
 
-		// Stores 1 for true and -1 for false. AreSoundsDisabled reads this same key, so true reads
-		// back as disabled.
-		PlayerPrefs.SetInt (GameSettings.DISABLE_SOUNDS, useSounds ? 1 : -1);
+		// Stores -1 for true and 1 for false under the disable key that AreSoundsDisabled reads.
+		PlayerPrefs.SetInt (GameSettings.DISABLE_SOUNDS, useSounds ? -1 : 1);
 		PlayerPrefs.Save ();
 	}
 

@@ -73,7 +73,7 @@ public class GuiControler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the toggling Pause() tracks this flag. Pause(bool) sets timeScale without updating it.
+	/// Set by both Pause() and Pause(bool), so the toggle follows either.
 	/// </summary>
 	bool b_paused = false;
 	public void Pause()
@@ -94,5 +94,6 @@ public class GuiControler : MonoBehaviour
 	{
 		// True stops time (scale 0); false resumes at scale 1.
 		Time.timeScale = pauseStatus ? 0 : 1;
+		b_paused = pauseStatus;
 	}
 }

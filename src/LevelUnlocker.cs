@@ -13,7 +13,7 @@ public class LevelUnlocker : MonoBehaviour{
 	private Button m_levelImageButton;
 
 	private MenuTimerLabel m_menuTimerLablel;
-	void Start () {
+	void OnEnable () {
 		m_levelImageButton = GetComponent<Button>();
 		m_levelImageComponent = GetComponent<Image>();
 		m_menuTimerLablel = GetComponentInChildren<MenuTimerLabel>();
@@ -78,7 +78,7 @@ public class LevelUnlocker : MonoBehaviour{
 	public int GetLevelId(){
 		int levelId = -1;
 		try{
-			levelId = int.Parse(gameObject.name.Trim().Substring(gameObject.name.Length-2, 2));
+			levelId = int.Parse(gameObject.name.Trim().Substring(gameObject.name.Trim().Length-2, 2));
 		}catch(Exception e){
 			Debug.Log("Skipping parse for ["+gameObject.name+"] because ("+e.Message+") - this message is harmless");
 		}
@@ -88,6 +88,7 @@ public class LevelUnlocker : MonoBehaviour{
 	void OnDisable(){
 		GameControl.OnGameWon -= GameWon;
 		SocialIntegration.OnUserAuthenticated -= CheckProgress;
+		SaveSystem.OnSaveLoaded -= OnSaveLoaded;
 	}
 	
 	void GameWon(){

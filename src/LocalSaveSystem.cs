@@ -89,9 +89,12 @@ public class LocalSaveSystem : ISaveConnector {
 		try{
 			string path = GetPersistentStoragePath(fileName);
 			if(path==null || path.Length<=0){
+				if(OnWriteFinished!=null){
+					OnWriteFinished(false);
+				}
 				return;
 			}
-			using(FileStream file = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write)){
+			using(FileStream file = new FileStream(path, FileMode.Create, FileAccess.Write)){
 				BinaryFormatter bf = new BinaryFormatter();
 				bf.Serialize(file, data);
 				file.Close();
@@ -128,7 +131,6 @@ public class LocalSaveSystem : ISaveConnector {
 			Debug.Log("Load data from "+path+" was successful");
 		}catch(Exception e){
 			Debug.LogError("Unable to read from "+path+" because :"+e.Message);
-			return;
 		}finally{
 			file.Flush();
 			file.Close();

@@ -7,7 +7,7 @@ public class MusicFadeOut : MonoBehaviour {
 
 	public float m_fadeOutTime = 0.5f;
 
-	private void Awake () {
+	private void OnEnable () {
 
 		GuiControler.OnBeforeLevelLoaded += FadeOutMusic;
 	}

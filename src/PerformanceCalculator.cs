@@ -27,7 +27,7 @@ public class PerformanceCalculator : MonoBehaviour
 		}
 		catch(Exception e)
 		{
-			Debug.LogError("Internal error occured... cannot set actual time...");
+			Debug.LogError("Internal error occured... cannot set actual time: " + e.Message);
 		}
 	}
 }

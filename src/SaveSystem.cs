@@ -11,7 +11,7 @@ public class SaveSystem : MonoBehaviour {
 
 	public GameObject m_loadingScreen;
 
-	void Start(){
+	void OnEnable(){
 		SocialIntegration.OnUserAuthenticated += OnUserAuthenticated_Handler;
 		SocialIntegration.OnUserAuthenticationFailed += OnUserAuthenticationFailed_Handler;
 	}
@@ -73,16 +73,13 @@ public class SaveSystem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Retries the load with the current storage only when it holds no save, passing the current
-	/// social user.
+	/// Falls back to the local storage only when the current one holds no save.
 	/// </summary>
 	private void OnSaveSystemFailedLoading(){
 		Debug.Log("Bacteris save system: Fallback to local storage.");
-		if (m_saveSystem == null) {
+		if (m_saveSystem == null || m_saveSystem.CurrentSave == null) {
 			m_saveSystem = new LocalSaveSystem ();
 			m_saveSystem.LoadSavedGame (null, OnSaveSystemFinishedLoading, OnSaveSystemFailedLoading);
-		} else if (m_saveSystem.CurrentSave == null) {
-			m_saveSystem.LoadSavedGame (Social.localUser, OnSaveSystemFinishedLoading, OnSaveSystemFailedLoading);
 		}
 		this.ShowLoadingScreen (false);
 		PopUpMessage.AddMessage ("Local save loaded...");

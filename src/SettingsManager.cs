@@ -31,7 +31,7 @@ public class SettingsManager : MonoBehaviour {
 
 	public void OnSoundValueChanged(bool isOn) {
 
-		GameSettings.SetUseSounds (isOn);
+		GameSettings.SetUseSounds (!isOn);
 		PopUpMessage.AddMessage ("Sounds " + (!isOn ? "enabled" : "disabled"));
 		SetAudioSourcesEnabled (!GameSettings.AreSoundsDisabled ());
 	}
@@ -44,6 +44,8 @@ public class SettingsManager : MonoBehaviour {
 		
 		if (!instant) {
 
+			// A fade still running would work against the new one.
+			StopAllCoroutines ();
 			if (enabled) {
 			
 				StartCoroutine ("SetAudioVolumeEnabled");

@@ -98,8 +98,12 @@ public class TargetableBacteria : Bacteria
         m_allocatedViruses += virusCount;
         while (virusCount > 0)
         {
-            // Always leaves at least two units at home.
-            if (m_currentViruses <= 2) break;
+            // Always leaves at least two units at home; the unsent rest is no longer promised.
+            if (m_currentViruses <= 2)
+            {
+                m_allocatedViruses -= virusCount * m_virusCost;
+                break;
+            }
 
             Transform virusGameobject = m_pool.GetInstance(transform.position);
             // If the pool has no instance available, the loop waits a frame and tries again

@@ -61,7 +61,7 @@ public class Timer : MonoBehaviour {
 	public void Restart() {
 
 		m_gameTime = 0.0f;
-		m_timeFromLevelStart = "00:00:00";
+		m_timeFromLevelStart = "00:00.00";
 
 	}
 }

@@ -33,6 +33,28 @@ namespace UnityEngine
 		/// Where along the segment from a to b this collider is first met (0 when a lies inside), or null.
 		/// </summary>
 		internal abstract float? Entry(Vector2 a, Vector2 b);
+
+		/// <summary>
+		/// How far the segment from a to b passes outside this collider; 0 when it meets it.
+		/// </summary>
+		internal float DistanceTo(Vector2 a, Vector2 b)
+		{
+			if (Entry(a, b) != null)
+				return 0;
+			float distance = Math.Min(DistanceTo(a), DistanceTo(b));
+			foreach (Vector2 p in Outline())
+			{
+				Vector2 d = b - a;
+				float t = Vector2.Dot(d, d) > 0 ? Mathf.Clamp(Vector2.Dot(p - a, d) / Vector2.Dot(d, d), 0, 1) : 0;
+				distance = Math.Min(distance, DistanceTo(a + d * t));
+			}
+			return distance;
+		}
+
+		/// <summary>
+		/// The points of the collider nearest to a segment that passes it: a box's corners, a circle's centre.
+		/// </summary>
+		internal abstract Vector2[] Outline();
 	}
 
 	public class CircleCollider2D : Collider2D
@@ -54,6 +76,11 @@ namespace UnityEngine
 		internal override float DistanceTo(Vector2 point)
 		{
 			return Math.Max(0, (point - Center).magnitude - radius);
+		}
+
+		internal override Vector2[] Outline()
+		{
+			return new Vector2[] { Center };
 		}
 
 		internal override float? Entry(Vector2 a, Vector2 b)
@@ -104,6 +131,12 @@ namespace UnityEngine
 		{
 			Vector2 c = Center, half = size / 2;
 			return (new Vector2(Mathf.Clamp(point.x, c.x - half.x, c.x + half.x), Mathf.Clamp(point.y, c.y - half.y, c.y + half.y)) - point).magnitude;
+		}
+
+		internal override Vector2[] Outline()
+		{
+			Vector2 c = Center, half = size / 2;
+			return new Vector2[] { c + half, c - half, new Vector2(c.x + half.x, c.y - half.y), new Vector2(c.x - half.x, c.y + half.y) };
 		}
 
 		internal override float? Entry(Vector2 a, Vector2 b)
@@ -192,14 +225,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// With no distance, every collider that overlaps the circle.
+		/// Every collider that the circle touches as it moves distance along direction; with distance 0, those that overlap it.
 		/// </summary>
-		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction)
+		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity)
 		{
 			List<RaycastHit2D> hits = new List<RaycastHit2D>();
+			Vector2 end = direction.magnitude > 0 ? origin + direction / direction.magnitude * Math.Min(distance, 100000f) : origin;
 			foreach (Collider2D c in Colliders(DefaultRaycastLayers))
 			{
-				if (c.DistanceTo(origin) < radius)
+				if (c.DistanceTo(origin, end) < radius)
 					hits.Add(new RaycastHit2D { collider = c });
 			}
 			return hits.ToArray();

@@ -260,6 +260,15 @@ public class LevelTests : GameTest
 		player.m_currentViruses = 2.5f;
 		Wait(1);
 		Assert.Equal(2.5f - 1, player.m_currentViruses, 0);
+		// Units that could not leave are promised no longer: the next attack sends half of all again.
+		player.m_currentViruses = 10;
+		player.Attack(Cell("Parasite"));
+		player.m_currentViruses = 2;
+		Wait(1);
+		player.m_currentViruses = 20;
+		player.Attack(Cell("Parasite"));
+		Wait(3);
+		Assert.Equal(20 - 10, player.m_currentViruses, 0);
 	}
 
 	[Fact]
@@ -379,6 +388,8 @@ public class LevelTests : GameTest
 	{
 		System.Environment.SetEnvironmentVariable("GPG_PLAYER", "ann");
 		Level(1, true);
+		Find<AchievementUnlocker>("HUD").enabled = false;
+		Find<AchievementUnlocker>("HUD").enabled = true;
 		Win();
 		Assert.Contains("level_01_won", File.ReadAllText(Path.Combine(m_folder, "files", "gpg", "ann", "achievements.txt")));
 		Run("click Home");

@@ -58,6 +58,13 @@ public class MenuTests : GameTest
 		Run("click ReloadSave");
 		Assert.Equal("Save loaded...", TextOf("PopUp"));
 		Assert.Null(Find<Transform>("LoadingPanel"));
+		// An unreadable online save falls back to the local one.
+		File.WriteAllBytes(Directory.GetFiles(Path.Combine(m_folder, "files", "gpg", "ann"), "*.sav")[0], new byte[] { 1, 2, 3 });
+		EngineHost.LoadScene(0);
+		EngineHost.Frame();
+		Assert.Equal("Local save loaded...", TextOf("PopUp"));
+		Assert.NotNull(SaveSystem.GetCurrentSave());
+		Assert.True(File.Exists(Path.Combine(m_folder, "com_triple_bacteris_local_data.bsf")));
 	}
 
 	[Fact]
@@ -99,12 +106,18 @@ public class MenuTests : GameTest
 		new LocalSaveSystem().LoadSavedGame(null, bundle => loaded = bundle, null);
 		Assert.True(saved);
 		Assert.Equal(12, loaded.GetSavedLevelInfo(1).levelTime);
+		// A corrupt file still ends the load.
+		File.WriteAllBytes(Path.Combine(m_folder, "com_triple_bacteris_local_data.bsf"), new byte[] { 1, 2, 3 });
+		bool finished = false;
+		new LocalSaveSystem().LoadSavedGame(null, bundle => finished = true, null);
+		Assert.True(finished);
 	}
 
 	[Fact]
 	public void LevelButtonsShowTheSaveAndLoadTheLevelWhileTheMusicFades()
 	{
 		Menu();
+		int handlers = SaveSystem.OnSaveLoaded.GetInvocationList().Length;
 		Assert.Equal("Unlocked", Find<Image>("Level01").sprite.name);
 		Assert.False(Find<Button>("Level02").interactable);
 		Assert.Equal("Locked", Find<Image>("Level02").sprite.name);
@@ -118,6 +131,8 @@ public class MenuTests : GameTest
 		Win();
 		Run("click Home");
 		EngineHost.Frame();
+		// The buttons of the scenes left behind no longer listen for loaded saves.
+		Assert.Equal(handlers, SaveSystem.OnSaveLoaded.GetInvocationList().Length);
 		Assert.Equal(TextOf("Level01TimeText"), Timer.ConvertFloatTimeToHumanTime(SaveSystem.GetCurrentSave().GetSavedLevelInfo(1).levelTime));
 		Assert.True(Find<Button>("Level02").interactable);
 		SaveSystem.GetCurrentSave().GetSavedLevelInfo(2).levelAvailable = false;
@@ -165,6 +180,8 @@ public class MenuTests : GameTest
 		Assert.Equal("Sounds enabled", TextOf("PopUp"));
 		Wait(0.6f);
 		Assert.True(music.volume >= 1);
+		GameSettings.SetUseSounds(true);
+		Assert.False(GameSettings.AreSoundsDisabled());
 	}
 
 	[Fact]
@@ -207,6 +224,8 @@ public class MenuTests : GameTest
 	public void ButtonPressIsTrackedWithItsParametersLevelAndTime()
 	{
 		Menu();
+		Find<ActionTracker>("Level01").enabled = false;
+		Find<ActionTracker>("Level01").enabled = true;
 		Run("click Level01");
 		Assert.Contains("Analytics event LevelSelected: screen=menu, level_id=0, level_time=", Log);
 	}
