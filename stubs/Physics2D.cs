@@ -42,9 +42,9 @@ namespace UnityEngine
 			if (Entry(a, b) != null)
 				return 0;
 			float distance = Math.Min(DistanceTo(a), DistanceTo(b));
+			Vector2 d = b - a;
 			foreach (Vector2 p in Outline())
 			{
-				Vector2 d = b - a;
 				float t = Vector2.Dot(d, d) > 0 ? Mathf.Clamp(Vector2.Dot(p - a, d) / Vector2.Dot(d, d), 0, 1) : 0;
 				distance = Math.Min(distance, DistanceTo(a + d * t));
 			}
