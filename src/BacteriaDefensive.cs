@@ -77,10 +77,10 @@ public class BacteriaDefensive : Bacteria
 
                 Transform virusGameobject = m_pool.GetInstance(transform.position);
 
-                Antivirus vintivueras = virusGameobject.gameObject.GetComponent<Antivirus>();
+                Antivirus antivirus = virusGameobject.gameObject.GetComponent<Antivirus>();
 
-                vintivueras.SetParent(this);
-                vintivueras.SetTarget(target.transform);
+                antivirus.SetParent(this);
+                antivirus.SetTarget(target.transform);
 
                 m_currentViruses--;
             }

@@ -44,8 +44,8 @@ public class BurstableBacteria : Bacteria
             // Half the units are shared evenly among the hits. For example, 100 units and 3 hits
             // give 50 / 3 = 16 each; our own hit takes a share but gets no units, so those are
             // kept.
-            int VirusParPartido = (int)(m_currentViruses / 2);
-            VirusParPartido /= inRange;
+            int virusPerTarget = (int)(m_currentViruses / 2);
+            virusPerTarget /= inRange;
 
             //shoot out virii
             foreach (RaycastHit2D hit in hits)
@@ -55,7 +55,7 @@ public class BurstableBacteria : Bacteria
 
                 IBacteria targetBacteria = hit.collider.gameObject.GetComponent<Bacteria>();
 
-                AttackInfoBundle infobundle = new AttackInfoBundle(targetBacteria, VirusParPartido);
+                AttackInfoBundle infobundle = new AttackInfoBundle(targetBacteria, virusPerTarget);
 
                 if (targetBacteria != null)
                     StartCoroutine("AttackTarget", infobundle);

@@ -150,7 +150,7 @@ public class EnemyAI : MonoBehaviour
 	/// </summary>
 	Bacteria AttackWithAnything()
 	{
-		Bacteria nonNullBacteria = null;
+		Bacteria attacker = null;
 
 		foreach(Bacteria bacteria in m_allBacteries)
 		{
@@ -161,13 +161,13 @@ public class EnemyAI : MonoBehaviour
 				if (attackBacteria != null && HasClearVision (bacteria.transform, attackBacteria.transform))
 				{
 					bacteria.Attack (attackBacteria);
-					nonNullBacteria = bacteria;
+					attacker = bacteria;
 					break;
 				}
 			}
 		}
 
-		return nonNullBacteria;
+		return attacker;
 	}
 
 	Bacteria FindStrongestBacteryInMyTeam()

@@ -33,9 +33,7 @@ public class TouchController : MonoBehaviour
 	{
 		if( Input.touchCount == 1 )
 		{
-			// Named startPos, but this is the current touch position each frame, used for both
-			// targeting and release.
-			Vector2 startPos = Input.GetTouch(0).position;
+			Vector2 touchPosition = Input.GetTouch(0).position;
 
 
 			if( Input.GetTouch(0).phase == TouchPhase.Began )
@@ -58,7 +56,7 @@ public class TouchController : MonoBehaviour
 				{
 				if( OnTargeting != null )
 					{
-							var worldpos = Camera.main.ScreenToWorldPoint(startPos);
+							var worldpos = Camera.main.ScreenToWorldPoint(touchPosition);
 							worldpos.z = 0;
 
 							OnTargeting(worldpos);
@@ -81,7 +79,7 @@ public class TouchController : MonoBehaviour
 
 				if( Input.GetTouch(0).phase == TouchPhase.Ended || Input.GetTouch(0).phase == TouchPhase.Canceled)
 				{
-					otherObject = GetRaycastedObject( startPos );
+					otherObject = GetRaycastedObject( touchPosition );
 
 					if( OnTargetingEnded != null )
 					{
@@ -102,7 +100,7 @@ public class TouchController : MonoBehaviour
 					{
 						if ( OnEmptyFieldClicked != null )
 						{
-							var worldpos = Camera.main.ScreenToWorldPoint(startPos);
+							var worldpos = Camera.main.ScreenToWorldPoint(touchPosition);
 							worldpos.z = 0;
 
 							OnEmptyFieldClicked(worldpos);
