@@ -61,7 +61,7 @@ public class Antivirus : Virus
         {
             // Damping
             Vector3 targetFuturePos = GetTargetNextPosition(m_target, 0.1f);
-            Vector3 velocity = (Vector3) m_rigidbody2D.velocity;
+            Vector3 velocity = m_rigidbody2D.velocity;
             // Only the damped velocity is kept and handed to the rigidbody, so physics does the
             // moving; m_speed acts as smoothing time.
             Vector3.SmoothDamp(transform.position, targetFuturePos, ref velocity, m_speed, m_maxSpeed);

@@ -69,8 +69,7 @@ public class LocalSaveSystem : ISaveConnector {
 	#endregion
 
 	private SaveDataBundle CreateNewSave(){
-		SaveDataBundle sd = new SaveDataBundle ();
-		return sd;
+		return new SaveDataBundle ();
 	}
 
 	/// <summary>

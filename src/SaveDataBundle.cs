@@ -171,8 +171,7 @@ public class SaveDataBundle {
 		{
 			try{
 				ms.Seek (0, SeekOrigin.Begin);
-				SaveDataBundle bundle = (SaveDataBundle)bf.Deserialize (ms);
-				return bundle;
+				return (SaveDataBundle)bf.Deserialize (ms);
 			}catch(System.Exception ex){
 				Debug.LogError("SaveDataBundle::FromByteArray: Error while reading stream: "+ex.Message);
 			}

@@ -46,10 +46,9 @@ public class Timer : MonoBehaviour {
 
 	public static string ConvertFloatTimeToHumanTime(float time) {
 
-		float intermediateTime = time;
-		int minutes = (int)intermediateTime / 60;
+		int minutes = (int)time / 60;
 		// Seconds keep their fraction: 75.5 gives minute 1 and 15.5 seconds, shown as "01:15.50".
-		float seconds = minutes == 0 ? intermediateTime : intermediateTime - minutes * 60;
+		float seconds = minutes == 0 ? time : time - minutes * 60;
 		return minutes.ToString ("00") + ":" + seconds.ToString ("00.00");
 	}
 
