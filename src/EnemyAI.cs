@@ -62,9 +62,8 @@ public class EnemyAI : MonoBehaviour
 					// m_helpReactionThreshold and is visible from the strongest.
 					if (
 						myWeakest.gameObject.GetInstanceID () != myStrongest.gameObject.GetInstanceID ()
-						&& myWeakest.m_currentViruses <= m_helpReactionThreshold
-						&& HasClearVision (myStrongest.transform, myWeakest.transform)
-						&& myWeakest.m_currentViruses < m_helpReactionThreshold)
+						&& myWeakest.m_currentViruses < m_helpReactionThreshold
+						&& HasClearVision (myStrongest.transform, myWeakest.transform))
 					{
 						myStrongest.Attack (myWeakest);
 					}

@@ -134,12 +134,10 @@ public class GameControl : MonoBehaviour
 
 			// The won and lost events fire after OnGameStateChanged.
 			if (gameState == GameState.PlayerFailed && OnGameLost != null)
-				if (OnGameLost != null)
-					OnGameLost ();
+				OnGameLost ();
 
 			if (gameState == GameState.PlayerWon && OnGameWon != null)
-				if (OnGameWon != null)
-					OnGameWon ();
+				OnGameWon ();
 		}
 	}
 
