@@ -139,8 +139,7 @@ public class EnemyAI : MonoBehaviour
 		// target and the second is the source, so both need colliders on m_sightBlockers layers
 		// and anything in between blocks.
 		RaycastHit2D[] hits = Physics2D.LinecastAll (toThere.position, fromHere.position, m_sightBlockers.value);
-		bool hasClearVision = (hits.Length >= 2 && hits[0].collider.gameObject.GetInstanceID () == toThere.gameObject.GetInstanceID () && hits[1].collider.gameObject.GetInstanceID () == fromHere.gameObject.GetInstanceID ());
-		return hasClearVision;
+		return hits.Length >= 2 && hits[0].collider.gameObject.GetInstanceID () == toThere.gameObject.GetInstanceID () && hits[1].collider.gameObject.GetInstanceID () == fromHere.gameObject.GetInstanceID ();
 	}
 
 	/// <summary>
